@@ -1,0 +1,35 @@
+using System;
+using System.Windows.Forms;
+
+namespace lanviTor.Windows
+{
+	/// <summary>
+	/// Column of colour picker cells. A null template is accepted.
+	/// </summary>
+	public class DataGridViewColorPickerColumn : DataGridViewColumn
+	{
+		public DataGridViewColorPickerColumn()
+			:
+			base(new DataGridViewColorPickerCell())
+		{}
+
+		public override DataGridViewCell CellTemplate
+		{
+			get
+			{
+				return base.CellTemplate;
+			}
+			set
+			{
+				if ((value != null) &&
+					!value.GetType().IsAssignableFrom(typeof(DataGridViewColorPickerCell)))
+				{
+					throw new InvalidCastException("Must be a ColorPicker");
+				}
+
+				base.CellTemplate = value;
+			}
+		}
+		
+	}
+}
