@@ -3,13 +3,6 @@ using System.Runtime.InteropServices;
 
 namespace lanviTor.Windows
 {
-    public enum ConvertFromStringMethod
-    {
-        CreateNewWithConstructor,
-        UpdateWithMethod,
-        None,
-    }
-
     public enum CustomMessageBoxIcon
     {
         None = 0,

@@ -11,7 +11,7 @@ namespace lanviTor.Windows.ColorPicker
 	/// Lets a UITypeEditor show its drop-down as a borderless popup form below the owner.
 	/// ShowDialog is not supported and always throws.
 	/// </summary>
-	internal class WindowsFormsEditorService : IWindowsFormsEditorService
+	internal class WindowsFormsEditorService : IWindowsFormsEditorService, IServiceProvider
 	{
 		[DllImport("User32", SetLastError = true)]
 		public static extern int MsgWaitForMultipleObjects(
