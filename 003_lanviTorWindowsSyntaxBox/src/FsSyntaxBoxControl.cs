@@ -604,7 +604,8 @@ namespace lanviTor.Windows.SyntaxBox {
             // index in this same list, so the ImageList order must match it.
             autoListIcons.Add(AutoListAmbiguousNameIcon);
             base.AutoListIcons.Images.Clear();
-            base.AutoListIcons.Images.AddRange(autoListIcons.ToArray());
+            // ImageList takes no null image, so a missing icon keeps its index as a blank one.
+            base.AutoListIcons.Images.AddRange(autoListIcons.Select(image => image ?? new Bitmap(16, 16)).ToArray());
         }
 
         protected void HideAutoList() {

@@ -598,6 +598,56 @@ namespace lanviTor.Windows.SyntaxBox
 			return currentToken;
 		}
 		
+		public bool ProcessAutoList(char? c, Caret caret, out AutoListItemList list, out int i, out string autoListSelectedText)
+		{
+			list = null;
+			i = caret.Position.X;
+			autoListSelectedText = null;
+			if (!EnableTokens || !EnableSyntaxHighlighting || tokenNodeRoots == null || tokenNodeRoots.Length == 0 || IsValidTokenChar == null)
+				return false;
+			
+			string leftOfCaret;
+			var parts = SplitLeftOfCarret(c, caret, false, out leftOfCaret);
+			// An invalid character at or before the caret ends the request, but an empty line or a
+			// trailing member access character asks for an empty last part.
+			if (parts.Count == 0 && leftOfCaret.Length > 0 && leftOfCaret[leftOfCaret.Length - 1] != MemberAccessCharacter && !char.IsWhiteSpace(leftOfCaret[leftOfCaret.Length - 1]))
+				return false;
+			if (parts.Count == 0 || leftOfCaret.Length > 0 && leftOfCaret[leftOfCaret.Length - 1] == MemberAccessCharacter)
+				parts.Add(string.Empty);
+			
+			var lastPart = parts.Last();
+			// The word being typed starts this many characters before the end of the text left of
+			// the caret, which includes the typed character.
+			i = Math.Max(0, leftOfCaret.Length - lastPart.Length);
+			
+			var span = GetSpanAt(caret.CurrentRow, caret.Position.X);
+			var candidates = GetMatchingTokensForAutoList(parts, tokenNodeRoots, caret.Position, span).ToList();
+			if (candidates.Count == 0 && lastPart.Length > 0)
+			{
+				int foundIndex;
+				var firstToken = GetFirstTokenInText(lastPart, caret.Position, span, true, out foundIndex);
+				if (firstToken != null)
+					candidates.Add(firstToken);
+			}
+			
+			list = new AutoListItemList(lastPart, candidates);
+			return false;
+		}
+		
+		[CanBeNull]
+		static Span GetSpanAt(Row row, int column)
+		{
+			// The span of the word ending at or containing the column before the caret; null when
+			// the row holds no parsed words.
+			Word found = null;
+			foreach (Word word in row)
+			{
+				if (found == null || word.Column < column)
+					found = word;
+			}
+			return found != null ? found.Span : null;
+		}
+		
 		protected List<string> SplitLeftOfCarret(char? c, Caret caret, bool includeMemberAccessCharacters, out string leftOfCaret)
 		{
 			var text = caret.CurrentRow.Text;

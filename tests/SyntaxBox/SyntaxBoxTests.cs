@@ -1,0 +1,178 @@
+using System.Collections.Generic;
+using System.Drawing;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using Alsing.SourceCode;
+using lanviTor.Infrastructure;
+using lanviTor.Windows.SyntaxBox;
+using Xunit;
+
+namespace Tests.SyntaxBox
+{
+    public class SyntaxBoxTests
+    {
+        private static readonly TextStyle TokenStyle = new TextStyle { ForeColor = Color.Blue };
+
+        private static SyntaxBoxToken Token(string text)
+        {
+            return new SyntaxBoxToken { Text = text, Definition = text + " definition", Style = TokenStyle, CanExistInText = true };
+        }
+
+        /// <summary>A shown editor with Motor → Start/Stop tokens, parsed in the plain span.</summary>
+        private static FsSyntaxBoxControlWithTokens ShowEditor(Form form)
+        {
+            var editor = new FsSyntaxBoxControlWithTokens { Dock = DockStyle.Fill };
+            var parser = new FsSyntaxBoxParserWithTokens(editor) { ResourceAssembly = typeof(SyntaxBoxTests).Assembly, IsValidTokenChar = char.IsLetterOrDigit, EnabledBlockNames = new[] { "Text" } };
+            editor.Parser = parser;
+            form.Controls.Add(editor);
+            form.Show();
+            parser.SyntaxResourceName = "Tests.Test.syn";
+            var motor = new TreeNode<SyntaxBoxToken>(Token("Motor"));
+            motor.AddChild(Token("Start"));
+            motor.AddChild(Token("Stop"));
+            parser.UpdateTokens(new[] { motor, new TreeNode<SyntaxBoxToken>(Token("Mode")) });
+            return editor;
+        }
+
+        private static void Key(FsSyntaxBoxControl editor, Keys key)
+        {
+            Ui.Call(editor._ActiveView, "OnKeyDown", new KeyEventArgs(key));
+        }
+
+        private static void Type(FsSyntaxBoxControl editor, string text)
+        {
+            foreach (var c in text)
+                Ui.Call(editor._ActiveView, "OnKeyPress", new KeyPressEventArgs(c));
+        }
+
+        [Fact]
+        public void TextAndInsertTextAtCaret()
+        {
+            using (var form = new Form())
+            {
+                var editor = ShowEditor(form);
+                editor.Text = "a%b";
+                Assert.Equal("a%b", editor.Text);
+                editor.InsertTextAtCaret("x\r\ny" + FsSyntaxBoxControl.CARET_POSITION_HOLDER + "z", true);
+                Assert.Equal("a%bx" + System.Environment.NewLine + "yz", editor.Text);
+                Assert.Equal(new[] { 1, 1 }, new[] { editor.Caret.Position.X, editor.Caret.Position.Y });
+                editor.Clear();
+                Assert.Equal(string.Empty, editor.Text);
+            }
+        }
+
+        [Fact]
+        public void TemplateHotspotsAreVisitedWithTabAndFollowTyping()
+        {
+            using (var form = new Form())
+            {
+                var editor = ShowEditor(form);
+                editor.Clear();
+                editor.InsertTextAtCaret("set %a% to %b% and %a%" + FsSyntaxBoxControl.CARET_POSITION_HOLDER, true, new Dictionary<string, string> { { "a", "x" }, { "b", "yy" } });
+                Assert.Equal("set x to yy and x", editor.Text);
+                Assert.Equal(2, editor.Document.ActiveHotspots.Length);
+                Assert.Single(editor.Document.PassiveHotspots);
+                Assert.Equal(5, editor.Caret.Position.X);
+                Assert.True(editor.HotspotCaptureWillCaptureKey(Keys.Tab));
+
+                // The selected hotspot text is replaced by typing, and the ranges follow.
+                Type(editor, "qr");
+                Assert.Equal("set qr to yy and x", editor.Text);
+                var second = editor.Document.ActiveHotspots[1];
+                Assert.Equal(10, second.FirstColumn);
+                Key(editor, Keys.Tab);
+                Assert.Equal(12, editor.Caret.Position.X);
+                Key(editor, Keys.Shift | Keys.Tab);
+                Assert.Equal(6, editor.Caret.Position.X);
+                Key(editor, Keys.Tab);
+                Key(editor, Keys.Enter);
+                Assert.Null(editor.Document.ActiveHotspots);
+                Assert.Equal(17, editor.Caret.Position.X);
+                Assert.False(editor.HotspotCaptureWillCaptureKey(Keys.Tab));
+            }
+        }
+
+        [Fact]
+        public void TokensAreStyledAndListedInTheAutoList()
+        {
+            using (var form = new Form())
+            {
+                var editor = ShowEditor(form);
+                editor.Text = "Motor.Start x";
+                var words = editor.Document[0].Where(w => w.Style == TokenStyle).Select(w => w.Text).ToArray();
+                Assert.Equal(new[] { "Motor", "Start" }, words);
+
+                editor.Text = "";
+                Key(editor, Keys.Control | Keys.Space);
+                Assert.True(editor.AutoListVisible);
+                Type(editor, "Mo");
+                Assert.Equal("Mo", editor.Text);
+                Assert.Equal("Motor", editor.AutoListSelectedText);
+                Key(editor, Keys.Enter);
+                Assert.Equal("Motor", editor.Text);
+
+                Type(editor, ".");
+                Assert.True(editor.AutoListVisible);
+                Type(editor, "St");
+                Key(editor, Keys.Down);
+                Key(editor, Keys.Enter);
+                Assert.Equal("Motor.Stop", editor.Text);
+                Assert.False(editor.AutoListVisible);
+
+                // The last choice after the same expression is preselected next time.
+                editor.InsertTextAtCaret(" Motor");
+                Type(editor, ".");
+                Assert.Equal("Stop", editor.AutoListSelectedText);
+            }
+        }
+
+        [Fact]
+        public void ErrorInfoMarksWords()
+        {
+            using (var form = new Form())
+            {
+                var editor = ShowEditor(form);
+                var parser = editor.Parser;
+                Ui.Call(parser, "UpdateErrorInfo", new object[] { new[] { System.Tuple.Create(new TokenLocation(new TokenPoint(1, 1), new TokenPoint(1, 5)), (System.Func<string>)(() => "bad motor")) } });
+                editor.Text = "Motor x";
+                var motor = editor.Document[0].First(w => w.Text == "Motor");
+                Assert.True(motor.HasError);
+                Assert.Equal("bad motor", motor.ErrorInfoTip);
+                Assert.False(editor.Document[0].Last().HasError);
+            }
+        }
+
+        [Fact]
+        public void OpenSaveRoundTripAndModified()
+        {
+            var path = Path.GetTempFileName();
+            File.WriteAllText(path, "one\ntwo");
+            using (var form = new Form())
+            {
+                var editor = ShowEditor(form);
+                editor.Open(path);
+                Assert.False(editor.Document.Modified);
+                Type(editor, "z");
+                Assert.True(editor.Document.Modified);
+                Assert.True(editor.CanUndo);
+                editor.Save(path);
+                Assert.False(editor.Document.Modified);
+                Assert.Equal(editor.Text, File.ReadAllText(path));
+                editor.Undo();
+                Assert.Equal("one" + System.Environment.NewLine + "two", editor.Text);
+            }
+            File.Delete(path);
+        }
+
+        [Fact]
+        public void SplitTextRules()
+        {
+            var parser = new FsSyntaxBoxParserWithTokens(null) { IsValidTokenChar = char.IsLetterOrDigit, MemberAccessCharacter = '.' };
+            Assert.Equal(new[] { "a", "b" }, parser.SplitText("a.b"));
+            Assert.Equal(new[] { "a", ".", "b" }, parser.SplitText("a.b", true));
+            Assert.Equal(new[] { "b" }, parser.SplitText("a..b"));
+            Assert.Equal(new[] { "y" }, parser.SplitText("x y"));
+        }
+    }
+}
