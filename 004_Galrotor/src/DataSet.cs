@@ -13,7 +13,7 @@ namespace Galrotor
         /// <summary>
         /// Only com_TxState is initialised to 1. com_RxState starts at the default 0.
         /// </summary>
-        public static int com_RxState, com_TxState = 1;
+        public static uint com_RxState, com_TxState = 1;
         /// <summary>
         /// Only prmNext has an initialiser here. prmNo starts at the default 0.
         /// </summary>

@@ -264,7 +264,7 @@ namespace Galrotor
 
         public EditorSyntaxBoxControl(TabPage tabPage, [NotNull] string unSavedFileName)
         {
-            Parser = new FssSyntaxBoxParser(this);
+            Parser = new FsSyntaxBoxParserWithTokens(this);
 
             TabPage = tabPage;
             UnSavedFileName = unSavedFileName;
