@@ -83,13 +83,18 @@ namespace lanviTor.Windows
 		/// </summary>
 		public override void Refresh()
 		{
-			Height = TitleHeight + (expanded ? items.Count * ItemHeight : 0);
+			UpdateHeight();
 			base.Refresh();
 		}
 
 		protected override void OnParentChanged(EventArgs e)
 		{
 			base.OnParentChanged(e);
+			UpdateHeight();
+		}
+
+		private void UpdateHeight()
+		{
 			Height = TitleHeight + (expanded ? items.Count * ItemHeight : 0);
 		}
 

@@ -187,12 +187,21 @@ namespace Alsing.Windows.Forms.SyntaxBox
             scrollBar.Scroll += (s, e) => { firstVisibleRow = scrollBar.Value; Invalidate(); };
         }
 
+        private Font measuredFont;
+        private Size charSize;
+
+        /// <summary>Measured once per font, as painting asks for it for every word.</summary>
         private Size CharSize
         {
             get
             {
-                var size = TextRenderer.MeasureText("MMMMMMMMMM", owner.Font, Size.Empty, TextFormatFlags.NoPadding);
-                return new Size(Math.Max(1, size.Width / 10), Math.Max(1, size.Height));
+                if (measuredFont != owner.Font)
+                {
+                    var size = TextRenderer.MeasureText("MMMMMMMMMM", owner.Font, Size.Empty, TextFormatFlags.NoPadding);
+                    charSize = new Size(Math.Max(1, size.Width / 10), Math.Max(1, size.Height));
+                    measuredFont = owner.Font;
+                }
+                return charSize;
             }
         }
 
@@ -612,10 +621,10 @@ namespace Alsing.Windows.Forms.SyntaxBox
 
         internal void MoveCaret(TextPoint point, bool extendSelection)
         {
-            if (!extendSelection || ActiveView.SelectionAnchor == null || !Selection.IsValid && ActiveView.SelectionAnchor == null)
-                ActiveView.SelectionAnchor = new TextPoint(Caret.Position.X, Caret.Position.Y);
             if (!extendSelection)
                 ActiveView.SelectionAnchor = Document.Clamp(point);
+            else if (ActiveView.SelectionAnchor == null)
+                ActiveView.SelectionAnchor = new TextPoint(Caret.Position.X, Caret.Position.Y);
             Caret.MoveTo(point);
             Selection.Set(ActiveView.SelectionAnchor, Caret.Position);
             Caret.CaretMoved(extendSelection);
