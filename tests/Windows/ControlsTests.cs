@@ -239,5 +239,35 @@ namespace Tests.Windows
                 Assert.False(wizard.CanChangePage);
             }
         }
+
+        [Fact]
+        public void ListViewsLinkedByScrollWithFollowEachOther()
+        {
+            using (var form = new Form { Size = new Size(300, 200) })
+            {
+                var lists = Enumerable.Range(0, 3).Select(n => new FsListView { View = View.Details, Dock = DockStyle.Left, Width = 90 }).ToArray();
+                for (int n = 0; n < lists.Length; n++)
+                {
+                    lists[n].Columns.Add("row", 60);
+                    for (int i = 0; i < (n == 2 ? 10 : 100); i++)
+                        lists[n].Items.Add(i.ToString());
+                    form.Controls.Add(lists[n]);
+                }
+                form.Show();
+                lists[0].ScrollWith(new[] { lists[1], lists[2], lists[0], null });
+
+                // The second list scrolls by the wheel; the first follows, the short third keeps its place.
+                lists[1].TopItem = lists[1].Items[40];
+                Ui.Call(lists[1], "WndProc", Message.Create(lists[1].Handle, 522, IntPtr.Zero, IntPtr.Zero));
+                Assert.Equal(40, lists[1].TopItem.Index);
+                Assert.Equal(40, lists[0].TopItem.Index);
+                Assert.Equal(0, lists[2].TopItem.Index);
+
+                lists[0].ClearScrollWith();
+                lists[0].TopItem = lists[0].Items[60];
+                Ui.Call(lists[0], "WndProc", Message.Create(lists[0].Handle, 277, IntPtr.Zero, IntPtr.Zero));
+                Assert.Equal(40, lists[1].TopItem.Index);
+            }
+        }
     }
 }
