@@ -515,10 +515,10 @@ namespace Galrotor
 
         private void fileSystemWatcher_Changed(object sender, FileSystemEventArgs e)
         {
-            // The watcher also fires for this control's own writes; these are ignored while Saving
-            // is true. Only the exact current path raises FileChanged. Deletes go through here
-            // too.
-            if (e.FullPath != FilePath || Saving)
+            // The watcher also fires for this control's own writes, after the save has returned;
+            // an existing file whose write time is the one recorded by the save is not a change.
+            // Only the exact current path raises FileChanged. Deletes go through here too.
+            if (e.FullPath != FilePath || Saving || (File.Exists(FilePath) && !IsModifiedTimeChanged()))
             {
                 return;
             }

@@ -20,6 +20,7 @@ namespace Galrotor
         private readonly ToolStripMenuItem turkishMenuItem = new ToolStripMenuItem("Türkçe");
         private readonly ToolStripMenuItem englishMenuItem = new ToolStripMenuItem("English");
         private int newFileCount;
+        private bool askingReload;
 
         public Velvilor4MainForm()
         {
@@ -289,13 +290,28 @@ namespace Galrotor
 
         private void editor_FileChanged(object sender, EventArgs e)
         {
+            // One outside write can raise several events; those arriving while the question is
+            // open belong to it.
+            if (askingReload)
+            {
+                return;
+            }
+
             var editor = (EditorSyntaxBoxControl)sender;
             var question = File.Exists(editor.FilePath)
                 ? Localized("The file was changed outside. Reload it?", "Dosya dışarıda değiştirildi. Yeniden yüklensin mi?")
                 : Localized("The file was deleted outside. Reload it?", "Dosya dışarıda silindi. Yeniden yüklensin mi?");
-            if (Ask(editor.FileName + ": " + question, MessageBoxButtons.YesNo) == DialogResult.Yes && File.Exists(editor.FilePath))
+            askingReload = true;
+            try
             {
-                editor.LoadFile(editor.FilePath);
+                if (Ask(editor.FileName + ": " + question, MessageBoxButtons.YesNo) == DialogResult.Yes && File.Exists(editor.FilePath))
+                {
+                    editor.LoadFile(editor.FilePath);
+                }
+            }
+            finally
+            {
+                askingReload = false;
             }
         }
 
