@@ -79,6 +79,16 @@ namespace Tests
             return null;
         }
 
+        public static void PumpUntil(Func<bool> done, int milliseconds)
+        {
+            var watch = System.Diagnostics.Stopwatch.StartNew();
+            while (!done() && watch.ElapsedMilliseconds < milliseconds)
+            {
+                Application.DoEvents();
+                System.Threading.Thread.Sleep(20);
+            }
+        }
+
         public static MouseEventArgs Mouse(int x, int y, MouseButtons button = MouseButtons.Left)
         {
             return new MouseEventArgs(button, 1, x, y, 0);

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Windows.Forms;
 using Galrotor;
 using Xunit;
 
@@ -11,19 +12,12 @@ namespace Tests.Galrotor
         [Fact]
         public void StartRestoresOpenFilesAndExitStoresThem()
         {
-            var directory = Path.Combine(Path.GetTempPath(), "galrotor-" + Path.GetRandomFileName());
-            Directory.CreateDirectory(directory);
-            var previous = Directory.GetCurrentDirectory();
-            Directory.SetCurrentDirectory(directory);
-            try
+            using (var directory = new WorkingDirectory())
             {
-                var first = Path.Combine(directory, "a.st4");
-                var second = Path.Combine(directory, "b.txt");
-                var third = Path.Combine(directory, "c.st3");
-                File.WriteAllText(first, "MOVE 1");
-                File.WriteAllText(second, "WAIT");
-                App.ReadSettings();
-                App.Settings.OpenFiles.AddRange(new[] { first, second, Path.Combine(directory, "gone.st4") });
+                var first = directory.Write("a.st4", "MOVE 1");
+                var second = directory.Write("b.txt", "WAIT");
+                var third = Path.Combine(directory.FullPath, "c.st3");
+                App.Settings.OpenFiles.AddRange(new[] { first, second, Path.Combine(directory.FullPath, "gone.st4") });
                 App.Settings.ActiveFile = first;
                 App.SaveSettings();
 
@@ -50,10 +44,60 @@ namespace Tests.Galrotor
                 Assert.Equal(new[] { second, third }, App.Settings.OpenFiles);
                 Assert.Equal(second, App.Settings.ActiveFile);
             }
-            finally
+        }
+
+        private static void Answer(DialogResult result)
+        {
+            Ui.WhenDialogShown(dialog => dialog.DialogResult = result);
+        }
+
+        [Fact]
+        public void DroppedFilesOpenWithTheirBackupAndChangesAreConfirmed()
+        {
+            using (var directory = new WorkingDirectory())
+            using (var form = new Velvilor4MainForm())
             {
-                Directory.SetCurrentDirectory(previous);
-                Directory.Delete(directory, true);
+                form.Show();
+                var script = directory.Write("a.st4", "MOVE 1");
+                var other = directory.Write("b.exe", "");
+                File.WriteAllText(script + ".bak", "MOVE 2");
+                File.SetLastWriteTime(script, DateTime.Now.AddMinutes(-1));
+
+                // The empty first tab takes the dropped script; the newer backup is taken.
+                Answer(DialogResult.Yes);
+                var data = new DataObject(DataFormats.FileDrop, new[] { script, other });
+                Ui.Call(form.ActiveEditor, "OnDragDrop", new DragEventArgs(data, 0, 0, 0, DragDropEffects.All, DragDropEffects.None));
+                Ui.ThrowIfFailed();
+                var editor = form.Editors.Single();
+                Assert.Equal(script, editor.FilePath);
+                Assert.Equal("MOVE 2", editor.Text);
+                Assert.True(editor.Modified);
+
+                Answer(DialogResult.Cancel);
+                form.CloseTab(editor);
+                Assert.Same(editor, form.Editors.Single());
+                Assert.True(form.Save(editor));
+                Assert.Equal("MOVE 2", File.ReadAllText(script));
+
+                // A change made outside is offered for reloading.
+                Answer(DialogResult.Yes);
+                System.Threading.Thread.Sleep(20);
+                File.WriteAllText(script, "MOVE 3");
+                Ui.PumpUntil(() => editor.Text == "MOVE 3", 5000);
+                Ui.ThrowIfFailed();
+                Assert.Equal("MOVE 3", editor.Text);
+
+                editor.Text = "MOVE 4";
+                Answer(DialogResult.No);
+                form.CloseTab(editor);
+                Assert.Empty(form.Editors);
+                Assert.Equal("MOVE 3", File.ReadAllText(script));
+
+                App.Settings.RecentFiles.Add(other + ".gone");
+                Answer(DialogResult.OK);
+                form.OpenRecentFile(other + ".gone");
+                Ui.ThrowIfFailed();
+                Assert.Equal(new[] { script }, App.Settings.RecentFiles);
             }
         }
     }
