@@ -72,7 +72,9 @@ namespace Tests.SyntaxBox
                 editor.InsertTextAtCaret("set %a% to %b% and %a%" + FsSyntaxBoxControl.CARET_POSITION_HOLDER, true, new Dictionary<string, string> { { "a", "x" }, { "b", "yy" } });
                 Assert.Equal("set x to yy and x", editor.Text);
                 Assert.Equal(2, editor.Document.ActiveHotspots.Length);
-                Assert.Single(editor.Document.PassiveHotspots);
+                var passive = editor.Document.PassiveHotspots.Single();
+                Assert.Equal(new[] { 16, 17 }, new[] { passive.FirstColumn, passive.LastColumn });
+                Assert.Same(passive, ((HotspotRange)editor.Document.ActiveHotspots[0]).PassiveRanges.Single());
                 Assert.Equal(5, editor.Caret.Position.X);
                 Assert.True(editor.HotspotCaptureWillCaptureKey(Keys.Tab));
 
@@ -90,6 +92,67 @@ namespace Tests.SyntaxBox
                 Assert.Null(editor.Document.ActiveHotspots);
                 Assert.Equal(17, editor.Caret.Position.X);
                 Assert.False(editor.HotspotCaptureWillCaptureKey(Keys.Tab));
+
+                // Typing outside every hotspot ends hotspot mode.
+                editor.InsertTextAtCaret(" %a%", true, new Dictionary<string, string> { { "a", "x" } });
+                Assert.NotNull(editor.Document.ActiveHotspots);
+                Key(editor, Keys.Home);
+                Type(editor, "z");
+                Assert.Null(editor.Document.ActiveHotspots);
+            }
+        }
+
+        [Fact]
+        public void ContextMenuFollowsUndoSelectionAndReadOnly()
+        {
+            using (var form = new Form())
+            {
+                var editor = ShowEditor(form);
+                var menu = editor.ContextMenuStrip;
+                System.Func<string, bool> enabled = text =>
+                {
+                    Ui.Call(menu, "OnOpening", new System.ComponentModel.CancelEventArgs());
+                    return menu.Items.Cast<ToolStripItem>().Single(item => item.Text == text).Enabled;
+                };
+                Assert.False(enabled("Undo"));
+                Assert.False(enabled("Copy"));
+                Type(editor, "ab");
+                Assert.True(enabled("Undo"));
+                Assert.False(enabled("Cut"));
+                menu.Items.Cast<ToolStripItem>().Single(item => item.Text == "Select All").PerformClick();
+                Assert.True(enabled("Cut"));
+                Assert.True(enabled("Delete"));
+                editor.ReadOnly = true;
+                Assert.False(enabled("Cut"));
+                Assert.False(enabled("Undo"));
+                Assert.True(enabled("Copy"));
+                editor.ReadOnly = false;
+                Assert.True(enabled("Delete"));
+                menu.Items.Cast<ToolStripItem>().Single(item => item.Text == "Delete").PerformClick();
+                Assert.Equal("", editor.Text);
+            }
+        }
+
+        [Fact]
+        public void TokensParseOnlyInEnabledSpansAndRootsAreFoundByText()
+        {
+            using (var form = new Form())
+            {
+                var editor = ShowEditor(form);
+                var parser = (FsSyntaxBoxParserWithTokens)editor.Parser;
+                var motor = parser.FindTokens("motor").Single();
+                Assert.Equal("Motor", motor.Item.Text);
+                Assert.Empty(parser.FindTokens("Start"));
+
+                parser.EnabledBlockNames = null;
+                editor.Text = "Motor Mode";
+                Assert.DoesNotContain(editor.Document[0], word => word.Style == TokenStyle);
+                motor.Item.EnabledBlockNames = new[] { "Text" };
+                editor.Text = "Motor Mode";
+                Assert.Equal(new[] { "Motor" }, editor.Document[0].Where(word => word.Style == TokenStyle).Select(word => word.Text));
+
+                parser.EnableSyntaxHighlighting = false;
+                Assert.False(parser.ShouldParseTokenInSpan(null, motor.Item));
             }
         }
 
