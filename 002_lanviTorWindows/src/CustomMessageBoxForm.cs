@@ -33,17 +33,19 @@ namespace lanviTor.Windows
             captionLabel = new Label { AutoSize = true, MaximumSize = new Size(420, 0), Font = new Font(Font.FontFamily, Font.Size * 1.5f, FontStyle.Bold), Margin = new Padding(0, 0, 0, 8) };
             messageLabel = new Label { AutoSize = true, MaximumSize = new Size(420, 0), Margin = new Padding(0, 0, 0, 8) };
             customRowPanel = new Panel { AutoSize = true, AutoSizeMode = AutoSizeMode.GrowAndShrink, Visible = false };
-            buttonPanel = new FlowLayoutPanel { FlowDirection = FlowDirection.RightToLeft, AutoSize = true, Dock = DockStyle.Fill, Margin = new Padding(0, 8, 0, 0) };
+            buttonPanel = new FlowLayoutPanel { FlowDirection = FlowDirection.RightToLeft, WrapContents = false, AutoSize = true, AutoSizeMode = AutoSizeMode.GrowAndShrink, Anchor = AnchorStyles.Top | AnchorStyles.Right, Margin = new Padding(0, 8, 0, 0) };
 
-            var layout = new TableLayoutPanel { ColumnCount = 2, RowCount = 4, AutoSize = true, AutoSizeMode = AutoSizeMode.GrowAndShrink };
+            var layout = new TableLayoutPanel { ColumnCount = 2, RowCount = 3, AutoSize = true, AutoSizeMode = AutoSizeMode.GrowAndShrink };
             layout.Controls.Add(pictureBox, 0, 0);
             layout.SetRowSpan(pictureBox, 3);
             layout.Controls.Add(captionLabel, 1, 0);
             layout.Controls.Add(messageLabel, 1, 1);
             layout.Controls.Add(customRowPanel, 1, 2);
-            layout.Controls.Add(buttonPanel, 0, 3);
-            layout.SetColumnSpan(buttonPanel, 2);
-            Controls.Add(layout);
+            // The buttons sit below the table in one row, which widens the box when needed.
+            var column = new FlowLayoutPanel { FlowDirection = FlowDirection.TopDown, WrapContents = false, AutoSize = true, AutoSizeMode = AutoSizeMode.GrowAndShrink };
+            column.Controls.Add(layout);
+            column.Controls.Add(buttonPanel);
+            Controls.Add(column);
 
             SetButtons(null, 0);
         }
