@@ -381,8 +381,8 @@ namespace Alsing.SourceCode
             return end;
         }
 
-        /// <summary>Removes the text between two points.</summary>
-        public void DeleteRange(TextPoint start, TextPoint end)
+        /// <summary>Puts the two points in document order, each within the text.</summary>
+        private void Order(ref TextPoint start, ref TextPoint end)
         {
             if (Compare(start, end) > 0)
             {
@@ -392,6 +392,12 @@ namespace Alsing.SourceCode
             }
             start = Clamp(start);
             end = Clamp(end);
+        }
+
+        /// <summary>Removes the text between two points.</summary>
+        public void DeleteRange(TextPoint start, TextPoint end)
+        {
+            Order(ref start, ref end);
             if (Compare(start, end) == 0)
                 return;
 
@@ -404,14 +410,7 @@ namespace Alsing.SourceCode
 
         public string GetRange(TextPoint start, TextPoint end)
         {
-            if (Compare(start, end) > 0)
-            {
-                var swap = start;
-                start = end;
-                end = swap;
-            }
-            start = Clamp(start);
-            end = Clamp(end);
+            Order(ref start, ref end);
             if (start.Y == end.Y)
                 return rows[start.Y].Text.Substring(start.X, end.X - start.X);
             var text = new StringBuilder(rows[start.Y].Text.Substring(start.X));
