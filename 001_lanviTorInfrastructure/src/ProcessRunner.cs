@@ -40,9 +40,9 @@ namespace lanviTor.Infrastructure {
           try {
             while (true) {
               // GetProcessById throws ArgumentException once the process is gone, which ends the
-              // wait.
-              Process.GetProcessById(processId);
-              Thread.Sleep(100);
+              // wait. Each one is disposed: under Mono a live one keeps the id found after the exit.
+              using (Process.GetProcessById(processId))
+                Thread.Sleep(100);
             }
           }
           catch (ArgumentException) {

@@ -1,5 +1,6 @@
 using System.Diagnostics;
 using System.IO;
+using System.Threading;
 using lanviTor.Infrastructure;
 using Xunit;
 
@@ -17,16 +18,18 @@ namespace Tests.Infrastructure
             File.WriteAllText(script, "#!/bin/sh\ntouch '" + marker + "'\n");
             Process.Start("chmod", "+x '" + script + "'").WaitForExit();
 
-            var waitedFor = Process.Start("sleep", "1");
-            // Reaps the child when it ends, as the system does for a process that is not ours.
-            new System.Threading.Thread(() => waitedFor.WaitForExit()).Start();
+            // The awaited process is not this process's child, as when the app that started the
+            // runner exits: the shell starts it in the background, prints its id and reaps it.
+            var shell = Process.Start(new ProcessStartInfo("sh", "-c 'sleep 1 & echo $!; wait'") { UseShellExecute = false, RedirectStandardOutput = true });
+            var waitedFor = int.Parse(shell.StandardOutput.ReadLine());
             var watch = Stopwatch.StartNew();
-            ProcessRunner.Run(new[] { "processId=" + waitedFor.Id, "processName=" + script }, "ignored");
+            var runner = new Thread(() => ProcessRunner.Run(new[] { "processId=" + waitedFor, "processName=" + script }, "ignored")) { IsBackground = true };
+            runner.Start();
 
-            Assert.True(waitedFor.HasExited);
+            Assert.True(runner.Join(10000), "the runner still waits after the process has exited");
             Assert.True(watch.ElapsedMilliseconds >= 500);
             for (var i = 0; i < 50 && !File.Exists(marker); i++)
-                System.Threading.Thread.Sleep(100);
+                Thread.Sleep(100);
             Assert.True(File.Exists(marker));
             Directory.Delete(directory, true);
         }
