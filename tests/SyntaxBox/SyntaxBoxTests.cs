@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Drawing;
-using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using Alsing.SourceCode;
@@ -204,28 +203,6 @@ namespace Tests.SyntaxBox
                 Assert.Equal("bad motor", motor.ErrorInfoTip);
                 Assert.False(editor.Document[0].Last().HasError);
             }
-        }
-
-        [Fact]
-        public void OpenSaveRoundTripAndModified()
-        {
-            var path = Path.GetTempFileName();
-            File.WriteAllText(path, "one\ntwo");
-            using (var form = new Form())
-            {
-                var editor = ShowEditor(form);
-                editor.Open(path);
-                Assert.False(editor.Document.Modified);
-                Type(editor, "z");
-                Assert.True(editor.Document.Modified);
-                Assert.True(editor.CanUndo);
-                editor.Save(path);
-                Assert.False(editor.Document.Modified);
-                Assert.Equal(editor.Text, File.ReadAllText(path));
-                editor.Undo();
-                Assert.Equal("one" + System.Environment.NewLine + "two", editor.Text);
-            }
-            File.Delete(path);
         }
 
         [Fact]

@@ -112,11 +112,13 @@ namespace Tests.Windows
             });
             bool sendLogs;
             var result = ErrorHandlingMessageBox.Show("It failed", "Error", "App", out sendLogs, "Send logs please", MessageBoxButtons.OKCancel, CustomMessageBoxIcon.Error);
+            Ui.ThrowIfFailed();
             Assert.Equal(DialogResult.OK, result);
             Assert.True(sendLogs);
 
             Ui.WhenDialogShown(f => ((Button)f.AcceptButton).PerformClick());
             result = ErrorHandlingMessageBox.Show("It failed", "Error", "App", out sendLogs);
+            Ui.ThrowIfFailed();
             Assert.Equal(DialogResult.OK, result);
             Assert.False(sendLogs);
         }

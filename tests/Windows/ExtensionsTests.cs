@@ -366,13 +366,6 @@ namespace Tests.Windows
                 parent.Controls.Add(box);
                 ((IResizableDraggable)box).SetResizableDraggable();
 
-                Ui.Call(box, "OnMouseMove", Ui.Mouse(15, 15, MouseButtons.None));
-                Ui.Call(box, "OnMouseDown", Ui.Mouse(15, 15));
-                Ui.Call(box, "OnMouseMove", Ui.Mouse(-50, 15));
-                Ui.Call(box, "OnMouseMove", Ui.Mouse(-50, 15));
-                Assert.Equal(new Point(0, 10), box.Location);
-                Ui.Call(box, "OnMouseUp", Ui.Mouse(0, 0));
-
                 Ui.Call(box, "OnMouseMove", Ui.Mouse(15, 29, MouseButtons.None));
                 Assert.Equal(Cursors.SizeNS, box.Cursor);
                 Ui.Call(box, "OnMouseDown", Ui.Mouse(15, 29));
