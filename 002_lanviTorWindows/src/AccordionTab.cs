@@ -17,7 +17,7 @@ namespace lanviTor.Windows
 
 		private readonly List<AccordionItem> items;
 		private readonly ToolTip toolTip = new ToolTip();
-		private bool expanded;
+		private bool expanded = true;
 		private int mouseOverIndex = -1;
 		private string shownToolTip;
 		private AccordionItem pressedItem;
@@ -25,18 +25,11 @@ namespace lanviTor.Windows
 
 		public event EventHandler<AccordionItemEventArgs> ItemClicked;
 
-		public AccordionTab([NotNull] string title, IEnumerable<AccordionItem> items = null, bool expanded = true)
+		public AccordionTab([NotNull] string title, IEnumerable<AccordionItem> items = null)
 		{
 			SetStyle(ControlStyles.AllPaintingInWmPaint | ControlStyles.OptimizedDoubleBuffer | ControlStyles.ResizeRedraw | ControlStyles.UserPaint, true);
 			Text = title;
 			this.items = items != null ? items.ToList() : new List<AccordionItem>();
-			this.expanded = expanded;
-		}
-
-		[NotNull]
-		public IList<AccordionItem> Items
-		{
-			get { return items; }
 		}
 
 		public bool Expanded

@@ -23,8 +23,6 @@ namespace Alsing.SourceCode
 
         public int X { get; set; }
         public int Y { get; set; }
-
-        public override string ToString() { return "(" + X + ", " + Y + ")"; }
     }
 
     public class TextRange
@@ -94,13 +92,10 @@ namespace Alsing.SourceCode
         {
             Name = "Text";
             Style = new TextStyle();
-            KeywordLists = new List<PatternList>();
         }
 
         public string Name { get; set; }
         public TextStyle Style { get; set; }
-        /// <summary>Keywords the default parser looks for in this span.</summary>
-        public List<PatternList> KeywordLists { get; private set; }
     }
 
     public class Span
@@ -109,7 +104,7 @@ namespace Alsing.SourceCode
     }
 
     /// <summary>A language: its main span. The stand-in reads no syntax files, so a definition
-    /// holds a plain main span that its users may fill with keywords.</summary>
+    /// holds a plain main span.</summary>
     public class SyntaxDefinition
     {
         public SyntaxDefinition()
