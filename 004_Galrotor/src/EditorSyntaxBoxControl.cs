@@ -73,7 +73,9 @@ namespace Galrotor
                     {
                         // The watcher looks at one file, using its directory plus an exact file
                         // name filter. If the path is invalid, watching is switched off rather
-                        // than failing the assignment.
+                        // than failing the assignment. Raising is switched off first, as a watcher
+                        // that is raising events keeps its old Path and Filter under Mono.
+                        fileSystemWatcher.EnableRaisingEvents = false;
                         fileSystemWatcher.Path = DirectoryName;
                         fileSystemWatcher.Filter = FileName;
                         fileSystemWatcher.EnableRaisingEvents = true;

@@ -21,6 +21,7 @@ namespace Galrotor
         private readonly ToolStripMenuItem englishMenuItem = new ToolStripMenuItem("English");
         private int newFileCount;
         private bool askingReload;
+        private Param param;
 
         public Velvilor4MainForm()
         {
@@ -52,7 +53,7 @@ namespace Galrotor
             SetLanguage(App.Settings.SelectedLanguage);
 
             var driverMenu = new ToolStripMenuItem("Driver", null,
-                new ToolStripMenuItem("Parameters...", null, (s, e) => new Param().Show(this)),
+                new ToolStripMenuItem("Parameters...", null, (s, e) => ShowParam()),
                 new ToolStripMenuItem("Clear breakpoints", null, (s, e) => { if (ActiveEditor != null) ActiveEditor.EvaluateBreakPoints(true); }));
 
             var menu = new MenuStrip();
@@ -127,6 +128,7 @@ namespace Galrotor
             tabControl.TabPages.Add(tabPage);
             tabControl.SelectedTab = tabPage;
             DropHandler.AddControlToHandle(editor);
+            editor.StartBackupFile();
             UpdateTitle();
             return editor;
         }
@@ -155,19 +157,27 @@ namespace Galrotor
             {
                 Logger.Error("Cannot open " + path, ex);
                 MessageBox.Show(this, ex.Message, App.ProductName, MessageBoxButtons.OK, MessageBoxIcon.Error);
+                // The empty tab that was reused stays; one made for this file goes.
+                if (target == current)
+                {
+                    target.EndLoading(true);
+                }
+                else
+                {
+                    CloseTab(target);
+                }
+
                 return;
             }
-            finally
-            {
-                target.EndLoading(true);
-            }
 
+            // ReadBackupFile stops the backup timer, so the backup is read before it starts.
             var backup = target.ReadBackupFile();
             if (backup != null && Ask(Localized("A newer backup of this file exists. Restore it?", "Bu dosyanın daha yeni bir yedeği var. Geri yüklensin mi?"), MessageBoxButtons.YesNo) == DialogResult.Yes)
             {
                 target.Text = backup;
             }
 
+            target.EndLoading(true);
             UpdateTitle();
         }
 
@@ -273,6 +283,8 @@ namespace Galrotor
         protected override void OnFormClosing(FormClosingEventArgs e)
         {
             base.OnFormClosing(e);
+            // The questions below select the tab they ask about.
+            var active = ActiveEditor;
             if (e.Cancel || Editors.Any(editor => !ConfirmClose(editor)))
             {
                 e.Cancel = true;
@@ -280,7 +292,7 @@ namespace Galrotor
             }
 
             App.Settings.OpenFiles = Editors.Select(editor => editor.FilePath).Where(path => path.Length > 0).ToList();
-            App.Settings.ActiveFile = ActiveEditor != null ? ActiveEditor.FilePath : null;
+            App.Settings.ActiveFile = active != null ? active.FilePath : null;
             App.SaveSettings();
             foreach (var editor in Editors)
             {
@@ -306,12 +318,31 @@ namespace Galrotor
             {
                 if (Ask(editor.FileName + ": " + question, MessageBoxButtons.YesNo) == DialogResult.Yes && File.Exists(editor.FilePath))
                 {
+                    editor.BeginLoading();
                     editor.LoadFile(editor.FilePath);
+                    editor.EndLoading(true);
                 }
             }
             finally
             {
                 askingReload = false;
+            }
+        }
+
+        /// <summary>
+        /// The parameters window keeps its boxes in DataSet, so there is one: an open one is
+        /// brought to the front.
+        /// </summary>
+        private void ShowParam()
+        {
+            if (param == null || param.IsDisposed)
+            {
+                param = new Param();
+                param.Show(this);
+            }
+            else
+            {
+                param.Activate();
             }
         }
 

@@ -1,6 +1,8 @@
 using System;
+using System.Drawing;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
 using Galrotor;
 using Xunit;
@@ -49,6 +51,105 @@ namespace Tests.Galrotor
         private static void Answer(DialogResult result)
         {
             Ui.WhenDialogShown(dialog => dialog.DialogResult = result);
+        }
+
+        private static bool BackupsRun(EditorSyntaxBoxControl editor)
+        {
+            var timer = (Timer)typeof(EditorSyntaxBoxControl).GetField("timerBackup", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(editor);
+            return timer.Enabled;
+        }
+
+        [Fact]
+        public void NewAndOpenedTabsAreBackedUpAndAFailedOpenLeavesNoTab()
+        {
+            using (var directory = new WorkingDirectory())
+            using (var form = new Velvilor4MainForm())
+            {
+                form.Show();
+                Assert.True(BackupsRun(form.ActiveEditor));
+                form.OpenFile(directory.Write("a.st4", "MOVE 1"));
+                Assert.True(BackupsRun(form.Editors.Single()));
+
+                Answer(DialogResult.OK);
+                form.OpenFile(Path.Combine(directory.FullPath, "gone.st4"));
+                Ui.ThrowIfFailed();
+                Assert.Single(form.Editors);
+            }
+        }
+
+        [Fact]
+        public void ExitStoresTheFileThatWasActiveBeforeTheQuestions()
+        {
+            using (var directory = new WorkingDirectory())
+            {
+                var active = directory.Write("p.st4", "MOVE 1");
+                using (var form = new Velvilor4MainForm())
+                {
+                    form.OpenFile(active);
+                    form.NewTab().Text = "MOVE 2";
+                    form.OpenFile(directory.Write("q.txt", "WAIT"));
+                    form.OpenFile(active);
+                    form.Show();
+                    Answer(DialogResult.No);
+                    form.Close();
+                    Ui.ThrowIfFailed();
+                }
+
+                App.ReadSettings();
+                Assert.Equal(active, App.Settings.ActiveFile);
+            }
+        }
+
+        [Fact]
+        public void ParametersMenuKeepsOneWorkingWindow()
+        {
+            using (new WorkingDirectory())
+            using (var form = new Velvilor4MainForm())
+            {
+                form.Show();
+                var driverMenu = form.MainMenuStrip.Items.Cast<ToolStripMenuItem>().Single(item => item.Text == "Driver");
+                var parameters = driverMenu.DropDownItems.Cast<ToolStripItem>().Single(item => item.Text == "Parameters...");
+                parameters.PerformClick();
+                Application.DoEvents();
+                var first = Application.OpenForms.OfType<Param>().Single();
+                parameters.PerformClick();
+                Application.DoEvents();
+                Assert.Same(first, Application.OpenForms.OfType<Param>().Single());
+
+                var box = DataSet.tbox_prm9_20[0];
+                Assert.Same(first, box.FindForm());
+                box.Text = "12";
+                Ui.Call(box, "OnKeyUp", new KeyEventArgs(Keys.Enter));
+                Assert.Equal(Color.Red, box.BackColor);
+
+                first.Close();
+                parameters.PerformClick();
+                Application.DoEvents();
+                using (var second = Application.OpenForms.OfType<Param>().Single())
+                {
+                    Assert.NotSame(first, second);
+                }
+            }
+        }
+
+        [Fact]
+        public void OutsideChangeAfterSaveAsIsOffered()
+        {
+            using (var directory = new WorkingDirectory())
+            using (var form = new Velvilor4MainForm())
+            {
+                form.Show();
+                form.OpenFile(directory.Write("a.st4", "MOVE 1"));
+                var editor = form.ActiveEditor;
+                Assert.True(form.SaveTo(editor, Path.Combine(directory.FullPath, "b.st4")));
+
+                Answer(DialogResult.Yes);
+                System.Threading.Thread.Sleep(20);
+                File.WriteAllText(editor.FilePath, "MOVE 2");
+                Ui.PumpUntil(() => editor.Text == "MOVE 2", 5000);
+                Ui.ThrowIfFailed();
+                Assert.Equal("MOVE 2", editor.Text);
+            }
         }
 
         [Fact]
