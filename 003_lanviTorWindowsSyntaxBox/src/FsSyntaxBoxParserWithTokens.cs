@@ -605,6 +605,10 @@ namespace lanviTor.Windows.SyntaxBox
 			autoListSelectedText = null;
 			if (!EnableTokens || !EnableSyntaxHighlighting || tokenNodeRoots == null || tokenNodeRoots.Length == 0 || IsValidTokenChar == null)
 				return false;
+			// A typed character that is neither a token character, the member access character
+			// nor a backspace ends the request.
+			if (c.HasValue && c != '\b' && c != MemberAccessCharacter && !IsValidTokenChar(c.Value))
+				return false;
 			
 			string leftOfCaret;
 			var parts = SplitLeftOfCarret(c, caret, false, out leftOfCaret);

@@ -121,8 +121,14 @@ namespace Alsing.Windows.Forms.SyntaxBox
             owner.ActiveView.Invalidate();
         }
 
+        /// <summary>A move without Shift collapses the selection to the caret.</summary>
         public void CaretMoved(bool shift)
         {
+            if (!shift)
+            {
+                owner.ActiveView.SelectionAnchor = new TextPoint(Position.X, Position.Y);
+                owner.Selection.ClearSelection();
+            }
             owner.ActiveView.ScrollToCaret();
             owner.ActiveView.Invalidate();
         }
@@ -296,6 +302,7 @@ namespace Alsing.Windows.Forms.SyntaxBox
             {
                 if (owner.AllowBreakPoints && e.Button == MouseButtons.Left && e.Y / CharSize.Height + firstVisibleRow < owner.Document.Count)
                     owner.Document[point.Y].Breakpoint = !owner.Document[point.Y].Breakpoint;
+                Invalidate();
                 return;
             }
             if (e.Button != MouseButtons.Left)
@@ -554,8 +561,8 @@ namespace Alsing.Windows.Forms.SyntaxBox
 
         protected virtual void OnAutoListTextSelected(AutoListTextSelectedEventArgs e) { }
 
-        public void Undo() { Document.Undo(); }
-        public void Redo() { Document.Redo(); }
+        public void Undo() { if (!ReadOnly) Document.Undo(); }
+        public void Redo() { if (!ReadOnly) Document.Redo(); }
 
         public void Copy()
         {
@@ -594,7 +601,6 @@ namespace Alsing.Windows.Forms.SyntaxBox
         public void GotoLine(int row)
         {
             Caret.MoveTo(new TextPoint(0, row));
-            Selection.ClearSelection();
             Caret.CaretMoved(false);
         }
 
@@ -644,8 +650,6 @@ namespace Alsing.Windows.Forms.SyntaxBox
             }
             Caret.MoveTo(Document.InsertText(text, Caret.Position.X, Caret.Position.Y));
             Document.EndUndoCapture();
-            ActiveView.SelectionAnchor = new TextPoint(Caret.Position.X, Caret.Position.Y);
-            Selection.ClearSelection();
             Caret.CaretMoved(false);
         }
 
@@ -680,6 +684,16 @@ namespace Alsing.Windows.Forms.SyntaxBox
         }
 
         internal void ProcessKeyUp(KeyEventArgs e) { OnKeyUp(e); }
+
+        /// <summary>The keys behind the control characters other than Backspace (Enter, Tab,
+        /// Escape, Ctrl+letter, Ctrl+Space) were acted on when they went down, so their characters
+        /// are handled here and go no further.</summary>
+        protected override void OnKeyPress(KeyPressEventArgs e)
+        {
+            base.OnKeyPress(e);
+            if (char.IsControl(e.KeyChar) && e.KeyChar != '\b')
+                e.Handled = true;
+        }
 
         private bool HandleAutoListKey(Keys key)
         {

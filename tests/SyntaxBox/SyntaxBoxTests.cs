@@ -101,6 +101,61 @@ namespace Tests.SyntaxBox
             }
         }
 
+        /// <summary>A key as the keyboard sends it: down, then its character.</summary>
+        private static void Press(FsSyntaxBoxControl editor, Keys key, char c)
+        {
+            Key(editor, key);
+            Type(editor, c.ToString());
+        }
+
+        [Fact]
+        public void CharactersThatAreNoTokenCharactersOpenNoList()
+        {
+            using (var form = new Form())
+            {
+                var editor = ShowEditor(form);
+                editor.Text = "begin";
+                Key(editor, Keys.End);
+                Press(editor, Keys.Enter, '\r');
+                Press(editor, Keys.Enter, '\r');
+                Assert.False(editor.AutoListVisible);
+                Type(editor, "(");
+                Assert.False(editor.AutoListVisible);
+                Press(editor, Keys.Enter, '\r');
+                var nl = System.Environment.NewLine;
+                Assert.Equal("begin" + nl + nl + "(" + nl, editor.Text);
+            }
+        }
+
+        [Fact]
+        public void CtrlSpaceAfterAPrefixKeepsTheListOpen()
+        {
+            using (var form = new Form())
+            {
+                var editor = ShowEditor(form);
+                editor.Text = "Mo";
+                Key(editor, Keys.End);
+                // Mono sends Ctrl+Space's character as '\0'.
+                Press(editor, Keys.Control | Keys.Space, '\0');
+                Assert.True(editor.AutoListVisible);
+                Assert.Equal("Motor", editor.AutoListSelectedText);
+            }
+        }
+
+        [Fact]
+        public void TypingAfterTheLastHotspotAppends()
+        {
+            using (var form = new Form())
+            {
+                var editor = ShowEditor(form);
+                editor.Clear();
+                editor.InsertTextAtCaret("go %a% end", true, new Dictionary<string, string> { { "a", "x" } });
+                Key(editor, Keys.Tab);
+                Type(editor, "!");
+                Assert.Equal("go x end!", editor.Text);
+            }
+        }
+
         [Fact]
         public void ContextMenuFollowsUndoSelectionAndReadOnly()
         {
