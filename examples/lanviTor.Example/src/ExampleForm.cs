@@ -28,7 +28,7 @@ namespace lanviTor.Example
             var editor = CreateEditor();
             Controls.Add(editor);
             Controls.Add(grid);
-            Controls.Add(CreateToolRow());
+            Controls.Add(CreateToolRow(editor));
             Controls.Add(CreateAccordion());
             Controls.Add(status);
             FillGrid();
@@ -79,7 +79,7 @@ namespace lanviTor.Example
             return accordion;
         }
 
-        private Control CreateToolRow()
+        private Control CreateToolRow(FsSyntaxBoxControlWithTokens editor)
         {
             var row = new FlowLayoutPanel { Dock = DockStyle.Top, Height = 34 };
             var speed = new NumericTextBox { MinValue = 0, MaxValue = 100, NumberOfDecimalDigits = 1, Width = 80 };
@@ -102,7 +102,18 @@ namespace lanviTor.Example
                 status.Text = "Answer: " + answer;
             };
 
-            row.Controls.AddRange(new Control[] { new Label { Text = "Speed %", AutoSize = true, Margin = new Padding(3, 8, 3, 0) }, speed, filter, ask });
+            // A template whose hotspot %a% starts as "x": Tab leaves it, and typing goes on after it.
+            var template = new Button { Text = "Template", AutoSize = true };
+            template.Click += (s, e) =>
+            {
+                editor.InsertTextAtCaret("go %a% end", true, new System.Collections.Generic.Dictionary<string, string> { { "a", "x" } });
+                editor.Focus();
+            };
+
+            var readOnly = new CheckBox { Text = "Read only", AutoSize = true, Margin = new Padding(3, 8, 3, 0) };
+            readOnly.CheckedChanged += (s, e) => editor.ReadOnly = readOnly.Checked;
+
+            row.Controls.AddRange(new Control[] { new Label { Text = "Speed %", AutoSize = true, Margin = new Padding(3, 8, 3, 0) }, speed, filter, ask, template, readOnly });
             return row;
         }
 
@@ -124,7 +135,8 @@ namespace lanviTor.Example
 
         private static FsSyntaxBoxControlWithTokens CreateEditor()
         {
-            var editor = new FsSyntaxBoxControlWithTokens { Dock = DockStyle.Fill };
+            // A click in the gutter sets or clears a row's breakpoint.
+            var editor = new FsSyntaxBoxControlWithTokens { Dock = DockStyle.Fill, AllowBreakPoints = true };
             editor.Parser = new FsSyntaxBoxParserWithTokens(editor)
             {
                 ResourceAssembly = typeof(ExampleForm).Assembly,
