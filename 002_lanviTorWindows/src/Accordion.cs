@@ -255,6 +255,7 @@ namespace lanviTor.Windows
 				AccordionTab tab = (AccordionTab)owner.Controls[index];
 				tab.ItemClicked -= owner.ItemClicked;
 				owner.Controls.RemoveAt(index);
+				owner.Refresh();
 			}
 
 			public bool Remove(AccordionTab tab)
@@ -264,6 +265,7 @@ namespace lanviTor.Windows
 
 				tab.ItemClicked -= owner.ItemClicked;
 				owner.Controls.RemoveAt(index);
+				owner.Refresh();
 				return true;
 			}
 

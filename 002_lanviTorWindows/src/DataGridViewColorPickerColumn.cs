@@ -22,7 +22,7 @@ namespace lanviTor.Windows
 			set
 			{
 				if ((value != null) &&
-					!value.GetType().IsAssignableFrom(typeof(DataGridViewColorPickerCell)))
+					!typeof(DataGridViewColorPickerCell).IsAssignableFrom(value.GetType()))
 				{
 					throw new InvalidCastException("Must be a ColorPicker");
 				}

@@ -122,6 +122,7 @@ namespace lanviTor.Windows
 		{
 			// Pad all digits, delete, backspace, negative sign, and period can enter edit mode
 			if (Char.IsDigit((char)e.KeyData) ||
+				(e.KeyData >= Keys.NumPad0 && e.KeyData <= Keys.NumPad9) ||
 				e.KeyData == Keys.Back ||
 				e.KeyData == Keys.Multiply ||
 				e.KeyData == Keys.Subtract ||

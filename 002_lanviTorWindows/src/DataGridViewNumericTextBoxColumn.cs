@@ -33,8 +33,8 @@ namespace lanviTor.Windows
 			set
 			{
 				if ((value != null) &&
-					!value.GetType().IsAssignableFrom(
-						typeof(DataGridViewNumericTextBoxCell)))
+					!typeof(DataGridViewNumericTextBoxCell).IsAssignableFrom(
+						value.GetType()))
 				{
 					throw new InvalidCastException(
 						"Must be a DataGridViewNumericTextBoxCell");

@@ -5,7 +5,7 @@ namespace lanviTor.Windows
 {
 	/// <summary>
 	/// Hosts the numeric text box as the grid's editor. Values pass to and from the grid as the
-	/// box's text, which the cell parses into its double value.
+	/// box's text, corrected by the box's own rules, which the cell parses into its double value.
 	/// </summary>
 	internal class DataGridViewNumericTextBoxEditingControl : NumericTextBox,
 			IDataGridViewEditingControl
@@ -14,7 +14,13 @@ namespace lanviTor.Windows
 
 		public object EditingControlFormattedValue
 		{
-			get { return Text; }
+			get
+			{
+				// Typed text is corrected (limits, decimals) as leaving the box would, before the
+				// grid takes it.
+				Text = Text;
+				return Text;
+			}
 			set
 			{
 				var valueString = value as string;

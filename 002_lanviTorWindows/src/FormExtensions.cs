@@ -180,7 +180,10 @@ namespace lanviTor.Windows
 
             using (var graphics = Graphics.FromImage(bitmap))
             {
-                return NativeMethods.PrintWindow(form.Handle, graphics.GetHdc(), 0);
+                var hdc = graphics.GetHdc();
+                var printed = NativeMethods.PrintWindow(form.Handle, hdc, 0);
+                graphics.ReleaseHdc(hdc);
+                return printed;
             }
         }
 

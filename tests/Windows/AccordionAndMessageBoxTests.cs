@@ -58,8 +58,8 @@ namespace Tests.Windows
                 Ui.Call(tools, "OnMouseClick", Ui.Mouse(20, itemY));
                 Assert.Equal(2, clicks.Count);
 
+                // Removing the first tab lays the rest out again at once.
                 Assert.True(accordion.Tabs.Remove(other));
-                accordion.Refresh();
                 Assert.Equal(0, tools.Top);
                 accordion.Tabs.RemoveAt(5);
                 Assert.Single(accordion.Tabs);

@@ -60,6 +60,65 @@ namespace Tests.Windows
             }
         }
 
+        private class OwnColourCell : DataGridViewColorPickerCell { }
+
+        private class OwnNumericCell : DataGridViewNumericTextBoxCell { }
+
+        [Fact]
+        public void ColumnsTakeTheirOwnCellsAndSubclassesOnly()
+        {
+            var colour = new DataGridViewColorPickerColumn { CellTemplate = new OwnColourCell() };
+            Assert.IsType<OwnColourCell>(colour.CellTemplate);
+            Assert.Throws<InvalidCastException>(() => colour.CellTemplate = new DataGridViewTextBoxCell());
+            var numeric = new DataGridViewNumericTextBoxColumn { CellTemplate = new OwnNumericCell() };
+            Assert.IsType<OwnNumericCell>(numeric.CellTemplate);
+            Assert.Throws<InvalidCastException>(() => numeric.CellTemplate = new DataGridViewTextBoxCell());
+        }
+
+        [Fact]
+        public void NumberPadDigitsStartEditingANumericCell()
+        {
+            var cell = new DataGridViewNumericTextBoxCell();
+            Assert.True(cell.KeyEntersEditMode(new KeyEventArgs(Keys.NumPad5)));
+            Assert.False(cell.KeyEntersEditMode(new KeyEventArgs(Keys.A)));
+        }
+
+        [Fact]
+        public void NumericGridEditorHandsOnTheValueWithinItsLimits()
+        {
+            using (var form = new Form())
+            {
+                var grid = new DataGridView { Dock = DockStyle.Fill, AllowUserToAddRows = false };
+                grid.Columns.Add(new DataGridViewNumericTextBoxColumn(0, 3000, false, 0));
+                grid.Rows.Add(1200.0);
+                form.Controls.Add(grid);
+                form.Show();
+
+                var numeric = (NumericTextBox)Activator.CreateInstance(grid[0, 0].EditType);
+                var editor = (IDataGridViewEditingControl)numeric;
+                editor.EditingControlDataGridView = grid;
+                numeric.MaxValue = 3000;
+                numeric.NumberOfDecimalDigits = 0;
+                // Typed keys reach the box's text without its Text setter, as SelectedText does.
+                numeric.SelectAll();
+                numeric.SelectedText = "5000";
+                Assert.Equal("3000", editor.GetEditingControlFormattedValue(DataGridViewDataErrorContexts.Commit));
+            }
+        }
+
+        [Fact]
+        public void PrintWindowLeavesTheProcessRunning()
+        {
+            using (var form = new Form())
+            using (var bitmap = new Bitmap(50, 50))
+            {
+                form.Show();
+                form.PrintWindow(bitmap);
+                GC.Collect();
+                GC.WaitForPendingFinalizers();
+            }
+        }
+
         [Fact]
         public void FileDragDropHandlerFiltersExpandsAndRaises()
         {
