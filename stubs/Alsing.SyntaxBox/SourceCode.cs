@@ -335,22 +335,36 @@ namespace Alsing.SourceCode
             redoStack.Clear();
         }
 
-        public void Undo()
+        /// <summary>Puts back the text before the last step and returns the point where the text
+        /// put back ends, or null when there is no step.</summary>
+        public TextPoint Undo()
         {
-            if (!CanUndo)
-                return;
-            redoStack.Push(Text);
-            SetRows(undoStack.Pop());
-            Changed(0, rows.Count - 1);
+            return CanUndo ? Restore(undoStack, redoStack) : null;
         }
 
-        public void Redo()
+        public TextPoint Redo()
         {
-            if (!CanRedo)
-                return;
-            undoStack.Push(Text);
-            SetRows(redoStack.Pop());
+            return CanRedo ? Restore(redoStack, undoStack) : null;
+        }
+
+        /// <summary>Replaces the text with the one on top of from, keeps the current one on to, and
+        /// returns the end of the part that differs from the text before.</summary>
+        private TextPoint Restore(Stack<string> from, Stack<string> to)
+        {
+            var before = Text;
+            var text = from.Pop();
+            to.Push(before);
+            SetRows(text);
             Changed(0, rows.Count - 1);
+            var start = 0;
+            while (start < text.Length && start < before.Length && text[start] == before[start])
+                start++;
+            var end = text.Length;
+            var shift = before.Length - text.Length;
+            while (end > start && end + shift > start && text[end - 1] == before[end - 1 + shift])
+                end--;
+            var head = SplitLines(text.Substring(0, end));
+            return new TextPoint(head[head.Length - 1].Length, head.Length - 1);
         }
 
         /// <summary>Inserts text (which may hold line breaks) at column x of row y and returns the

@@ -561,8 +561,17 @@ namespace Alsing.Windows.Forms.SyntaxBox
 
         protected virtual void OnAutoListTextSelected(AutoListTextSelectedEventArgs e) { }
 
-        public void Undo() { if (!ReadOnly) Document.Undo(); }
-        public void Redo() { if (!ReadOnly) Document.Redo(); }
+        public void Undo() { if (!ReadOnly) MoveCaretAfterStep(Document.Undo()); }
+        public void Redo() { if (!ReadOnly) MoveCaretAfterStep(Document.Redo()); }
+
+        /// <summary>Undo and redo leave the caret where the step changed the text, with no selection.</summary>
+        private void MoveCaretAfterStep(TextPoint point)
+        {
+            if (point == null)
+                return;
+            Caret.MoveTo(point);
+            Caret.CaretMoved(false);
+        }
 
         public void Copy()
         {
