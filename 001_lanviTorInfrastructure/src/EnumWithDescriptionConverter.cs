@@ -18,11 +18,14 @@ namespace lanviTor.Infrastructure {
     }
 
     public override object ConvertTo(ITypeDescriptorContext context, CultureInfo culture, object value, Type destinationType) {
-      // Null is treated as 0, the enum's zero value.
+      // Null is treated as the enum's zero value. A value with no member of its own (a flags
+      // combination, an undefined number) has no description and is shown as its text.
       if (value == null)
-        value = 0;
+        value = Enum.ToObject(EnumType, 0);
 
       string name = Enum.GetName(EnumType, value);
+      if (name == null)
+        return value.ToString();
 
       var fieldInfo = EnumType.GetField(name);
       var attribute = Attribute.GetCustomAttribute(fieldInfo, typeof(System.ComponentModel.DescriptionAttribute)) as DescriptionAttribute;

@@ -103,6 +103,20 @@ namespace lanviTor.Infrastructure
                         }
                     }
                 }
+
+                // Integers and doubles come back from XML import as strings too, written there in
+                // the current culture, and are read back the same way.
+                if ((typeof(T) == typeof(int) || typeof(T) == typeof(double)) && result is string)
+                {
+                    try
+                    {
+                        value = (T)Convert.ChangeType(result, typeof(T));
+                        return true;
+                    }
+                    catch
+                    {
+                    }
+                }
             }
             value = default(T);
             return false;
@@ -289,9 +303,8 @@ namespace lanviTor.Infrastructure
                     return ((Font)value1).Equals(value2);
                 if (type1 == typeof(string))
                     return ((string)value1).Equals(value2);
-                // For boxed value types this compares references, so two separately boxed equal
-                // ints are not equal here.
-                return value1 == value2;
+                // Boxed values such as ints and doubles are compared by value.
+                return value1.Equals(value2);
             }
             catch
             {
@@ -604,8 +617,8 @@ namespace lanviTor.Infrastructure
             try
             {
                 // Keys ending in Color, Colors or Font are parsed; anything else stays a string,
-                // so ints, doubles and enums come back as strings, and only enums are converted
-                // again by TryGet.
+                // so ints, doubles and enums come back as strings, and TryGet converts them
+                // again.
                 if (key.EndsWith("Color", StringComparison.Ordinal) || key.EndsWith("Colors", StringComparison.Ordinal))
                     return ColorConverter.ConvertFromString(value);
                 if (key.EndsWith("Font", StringComparison.Ordinal))

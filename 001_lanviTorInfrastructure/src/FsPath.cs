@@ -32,6 +32,10 @@ namespace lanviTor.Infrastructure {
     [Annotations.Pure]
     [Annotations.CanBeNull]
     internal static string NormalizePath(string path) {
+      // A null path names no place; with the separator added below it would resolve to the root.
+      if (path == null)
+        return null;
+
       try {
         // NOTE 202508: Using Path.GetFullPath() changes "C:" to current directory, so must use "C:\"
         return Path.GetFullPath(path + Path.DirectorySeparatorChar).TrimEnd(DirectorySeparatorChars).ToUpperInvariant();
@@ -126,7 +130,8 @@ namespace lanviTor.Infrastructure {
     public static string GetFilePathWithoutExtension(string path) {
       if (path != null) {
         int i;
-        if ((i = path.LastIndexOf('.')) < 0)
+        // A dot before the last separator belongs to a directory, so the file has no extension.
+        if ((i = path.LastIndexOf('.')) < 0 || i < path.LastIndexOfAny(DirectorySeparatorChars))
           return path;
 
         return path.Substring(0, i);
@@ -169,14 +174,14 @@ namespace lanviTor.Infrastructure {
       directory = string.Empty;
       file = string.Empty;
 
-      // Relative parts resolve against the process-wide current directory, so it is switched here
-      // and restored in finally. Other threads see the switched directory meanwhile.
-      if (currentDirectory != null) {
-        oldCurrentDirectory = Directory.GetCurrentDirectory();
-        Directory.SetCurrentDirectory(currentDirectory);
-      }
-
       try {
+        // Relative parts resolve against the process-wide current directory, so it is switched here
+        // and restored in finally. Other threads see the switched directory meanwhile.
+        if (currentDirectory != null) {
+          oldCurrentDirectory = Directory.GetCurrentDirectory();
+          Directory.SetCurrentDirectory(currentDirectory);
+        }
+
         currentDirectory = Directory.GetCurrentDirectory();
         if (string.IsNullOrWhiteSpace(path)) {
           if (fileCanBeEmpty) {

@@ -52,7 +52,16 @@ namespace lanviTor.Infrastructure {
         return;
       }
 
-      Set(currentOption);
+      // The execution state is kept per thread and a tick runs on a pool thread, so it only
+      // resets the idle timers (no ES_CONTINUOUS) and leaves no request behind there; the
+      // continuous request stays with the thread that called Set. KeepAliveOption's flags have
+      // the Win32 values.
+      if (NativeMethods.SetThreadExecutionState((EXECUTION_STATE)currentOption) == 0) {
+        currentOption = KeepAliveOption.None;
+        return;
+      }
+
+      timer.Enabled = true;
     }
   }
 }

@@ -38,6 +38,7 @@ namespace Tests.Infrastructure
             Assert.False(FsPath.GetDirectoryAndFile(" ", out directory, out file));
             Assert.True(FsPath.GetDirectoryAndFile(temp, " ", false, true, out directory, out file));
             Assert.Equal(temp, directory);
+            Assert.False(FsPath.GetDirectoryAndFile(temp + S + "missing-dir", "c.txt", out directory, out file));
         }
 
         [Fact]
@@ -61,6 +62,7 @@ namespace Tests.Infrastructure
             Assert.Null(FsPath.RemoveInvalidFileNameChars(null));
             Assert.Equal("dir.v1/file", FsPath.GetFilePathWithoutExtension("dir.v1/file.txt"));
             Assert.Equal("noext", FsPath.GetFilePathWithoutExtension("noext"));
+            Assert.Equal("dir.v1/file", FsPath.GetFilePathWithoutExtension("dir.v1/file"));
         }
     }
 }

@@ -24,6 +24,12 @@ namespace Tests.Infrastructure
             get { return Get<DayOfWeek>("Day"); }
             set { Set("Day", value); }
         }
+
+        public int Size
+        {
+            get { return Get<int>("Size"); }
+            set { Set("Size", value); }
+        }
     }
 
     public class TestThemeCollection : FsThemeCollection<TestTheme>
@@ -54,6 +60,7 @@ namespace Tests.Infrastructure
             theme.UseTempChanges = false;
             Assert.Equal(Color.Green, theme.BackColor);
             Assert.Equal(Color.Black, new TestTheme().BackColor);
+            Assert.True(new TestTheme { Size = 3 }.HasSamePropertiesWith(new TestTheme { Size = 3 }));
         }
 
         [Fact]
@@ -121,7 +128,7 @@ namespace Tests.Infrastructure
             try
             {
                 var source = new TestThemeCollection();
-                source.AddUserTheme("Dark", new TestTheme { BackColor = Color.FromArgb(20, 30, 40), Day = DayOfWeek.Monday });
+                source.AddUserTheme("Dark", new TestTheme { BackColor = Color.FromArgb(20, 30, 40), Day = DayOfWeek.Monday, Size = 12 });
                 source.AddUserTheme("Light", new TestTheme { BackColor = Color.White });
                 source.Export(path);
 
@@ -134,6 +141,7 @@ namespace Tests.Infrastructure
                 Assert.True(target.TryGetTheme("Dark (2)", out imported));
                 Assert.Equal(Color.FromArgb(20, 30, 40).ToArgb(), imported.BackColor.ToArgb());
                 Assert.Equal(DayOfWeek.Monday, imported.Day);
+                Assert.Equal(12, imported.Size);
                 Assert.True(target.Contains("Light"));
                 Assert.Equal(4, target.Count);
 

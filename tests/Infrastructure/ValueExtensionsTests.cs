@@ -48,6 +48,7 @@ namespace Tests.Infrastructure
             Assert.Equal("Red apple", converter.ConvertTo(null, null, Fruit.Apple, typeof(string)));
             Assert.Equal("Pear", converter.ConvertTo(null, null, Fruit.Pear, typeof(string)));
             Assert.Equal("Red apple", converter.ConvertTo(null, null, null, typeof(string)));
+            Assert.Equal("5", converter.ConvertTo(null, null, (Fruit)5, typeof(string)));
             Assert.Equal(Fruit.Apple, converter.ConvertFrom(null, null, "Red apple"));
             Assert.Equal(Fruit.Pear, converter.ConvertFrom(null, null, "Pear"));
             Assert.Equal(Fruit.Apple, converter.ConvertFrom(null, null, 5));
