@@ -323,10 +323,15 @@ namespace lanviTor.Windows
 					if (value == null) return;
 
 					int valueIndex = owner.Controls.IndexOf(value);
-					// An absent tab is appended first so SetChildIndex can move it. A tab already
-					// present is only moved.
-					if (valueIndex < 0) owner.Controls.Add(value);
+					// An absent tab is appended and subscribed first, as Add does, so SetChildIndex
+					// can move it. A tab already present is only moved.
+					if (valueIndex < 0)
+					{
+						owner.Controls.Add(value);
+						value.ItemClicked += owner.ItemClicked;
+					}
 					owner.Controls.SetChildIndex(value, index);
+					owner.Refresh();
 				}
 			}
 		}

@@ -184,6 +184,7 @@ namespace lanviTor.Windows
 					}
 				}
 			}
+			g.Dispose();
 			senderComboBox.DropDownWidth = width;
 		}
 	}

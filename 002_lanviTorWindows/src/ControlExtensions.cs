@@ -150,9 +150,10 @@ namespace lanviTor.Windows
 				int y1 = control.Top;
 				int y2 = control.Bottom;
 
-				// An empty MaximumSize means no maximum, so those clamps apply only when one is
-				// set.
-				bool hasMinMaxSizeSet = control.MaximumSize != Size.Empty;
+				// A zero maximum width or height means no maximum that way, so each clamp applies
+				// only when its own maximum is set.
+				bool hasMaxWidthSet = control.MaximumSize.Width > 0;
+				bool hasMaxHeightSet = control.MaximumSize.Height > 0;
 
 				bool stayInParentsBounds = data.StayInParentsBounds && control.Parent != null;
 
@@ -164,7 +165,7 @@ namespace lanviTor.Windows
 					// relative to the grab point.
 					x1 += diffX;
 					x1 = Math.Min(x1, x2 - control.MinimumSize.Width);
-					if (hasMinMaxSizeSet)
+					if (hasMaxWidthSet)
 						x1 = Math.Max(x1, x2 - control.MaximumSize.Width);
 					if (stayInParentsBounds)
 						x1 = Math.Max(x1, 0);
@@ -176,7 +177,7 @@ namespace lanviTor.Windows
 					// 100 - 110 = 0.
 					x2 += diffX + data.CurrentControlStartSize.Width - control.Width;
 					x2 = Math.Max(x2, control.MinimumSize.Width + x1);
-					if (hasMinMaxSizeSet)
+					if (hasMaxWidthSet)
 						x2 = Math.Min(x2, control.MaximumSize.Width + x1);
 					if (stayInParentsBounds)
 						x2 = Math.Min(x2, control.Parent.ClientSize.Width);
@@ -185,7 +186,7 @@ namespace lanviTor.Windows
 				{
 					y1 += diffY;
 					y1 = Math.Min(y1, y2 - control.MinimumSize.Height);
-					if (hasMinMaxSizeSet)
+					if (hasMaxHeightSet)
 						y1 = Math.Max(y1, y2 - control.MaximumSize.Height);
 					if (stayInParentsBounds)
 						y1 = Math.Max(y1, 0);
@@ -194,7 +195,7 @@ namespace lanviTor.Windows
 				{
 					y2 += diffY + data.CurrentControlStartSize.Height - control.Height;
 					y2 = Math.Max(y2, control.MinimumSize.Height + y1);
-					if (hasMinMaxSizeSet)
+					if (hasMaxHeightSet)
 						y2 = Math.Min(y2, control.MaximumSize.Height + y1);
 					if (stayInParentsBounds)
 						y2 = Math.Min(y2, control.Parent.ClientSize.Height);
@@ -469,15 +470,16 @@ namespace lanviTor.Windows
 
 		public static string GetCueText(this Control control)
 		{
-			var sb = new StringBuilder();
+			// The buffer goes in wParam and its size in characters in lParam.
+			var sb = new StringBuilder(256);
 			var comboBox = control as ComboBox;
 			if (comboBox != null)
 			{
-				NativeMethods.SendMessage(comboBox.GetComboBoxInfo().hwndItem, EM_GETCUEBANNER, 0, sb);
+				NativeMethods.SendMessage(comboBox.GetComboBoxInfo().hwndItem, EM_GETCUEBANNER, sb, sb.Capacity);
 			}
 			else
 			{
-				NativeMethods.SendMessage(control.Handle, EM_GETCUEBANNER, 0, sb);
+				NativeMethods.SendMessage(control.Handle, EM_GETCUEBANNER, sb, sb.Capacity);
 			}
 			return sb.ToString();
 		}

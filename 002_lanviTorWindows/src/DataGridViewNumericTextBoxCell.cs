@@ -124,7 +124,7 @@ namespace lanviTor.Windows
 			if (Char.IsDigit((char)e.KeyData) ||
 				(e.KeyData >= Keys.NumPad0 && e.KeyData <= Keys.NumPad9) ||
 				e.KeyData == Keys.Back ||
-				e.KeyData == Keys.Multiply ||
+				e.KeyData == Keys.Decimal ||
 				e.KeyData == Keys.Subtract ||
 				e.KeyData == Keys.OemMinus ||
 				e.KeyData == Keys.OemPeriod ||

@@ -123,13 +123,14 @@ namespace lanviTor.Windows
                 if (!Is.NullOrEmpty(droppedFiles))
                 {
                     OnBegoreDragDrop(sender);
-                    // Handler exceptions are swallowed by the catch below. With AllowOnlyOneFile
+                    // Handler exceptions are logged by the catch below. With AllowOnlyOneFile
                     // only the first file is passed on.
                     OnFileDragDrop(sender, AllowOnlyOneFile ? new[] { droppedFiles[0] } : droppedFiles);
                 }
             }
-            catch
+            catch (Exception ex)
             {
+                Logger.Error("FileDragDropHandler.DragDrop error", ex);
             }
         }
 

@@ -45,6 +45,9 @@ namespace lanviTor.Windows
 
 		public void ClearScrollWith()
 		{
+			// The links go both ways, so the other lists let go of this one too.
+			foreach (var other in scrollWith)
+				other.scrollWith.Remove(this);
 			scrollWith.Clear();
 		}
 

@@ -121,9 +121,8 @@ namespace lanviTor.Windows
 
         private void CreateService(IServiceProvider provider)
         {
-            // Once found, the service is kept for every later edit by this editor instance.
-            if (Service != null)
-                return;
+            // Each edit asks its own provider, as one editor instance serves every property grid.
+            Service = null;
 
             if (provider == null)
                 return;

@@ -23,7 +23,7 @@ namespace lanviTor.Windows
         public static extern IntPtr SendMessage(IntPtr hWnd, int msg, int wParam, string lParam);
 
         [DllImport(USER32_DLL, CharSet = CharSet.Unicode)]
-        public static extern IntPtr SendMessage(IntPtr hWnd, int msg, int wParam, StringBuilder lParam);
+        public static extern IntPtr SendMessage(IntPtr hWnd, int msg, StringBuilder wParam, int lParam);
 
         [DllImport(USER32_DLL)]
         public static extern IntPtr SendMessage(IntPtr hWnd, int msg, IntPtr wParam, ref HDITEM lParam);

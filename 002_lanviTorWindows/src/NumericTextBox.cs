@@ -286,7 +286,7 @@ namespace lanviTor.Windows
 							return;
 						}
 					}
-					if (value < sMinValue)
+					if (sValue < sMinValue)
 					{
 						if (this.CorrectValuesInInvalidRange)
 						{

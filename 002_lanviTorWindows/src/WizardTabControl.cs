@@ -72,7 +72,7 @@ namespace lanviTor.Windows
                 // neither.
                 if (i != 0)
                 {
-                    var buttonPrev = new Button { Text = @"Previous", Size = buttonSize, Location = prevButtonLocation, Font = font };
+                    var buttonPrev = new Button { Text = @"Previous", Size = buttonSize, Location = prevButtonLocation, Font = font, Anchor = AnchorStyles.Left | AnchorStyles.Bottom };
                     buttonPrev.Click += delegate
                     {
                         try

@@ -63,6 +63,14 @@ namespace Tests.Windows
                 Assert.Equal(0, tools.Top);
                 accordion.Tabs.RemoveAt(5);
                 Assert.Single(accordion.Tabs);
+
+                // A tab set through the indexer is laid out and reports its clicks.
+                var gamma = new AccordionItem("c", "Gamma");
+                var third = Tab("Third", gamma);
+                accordion.Tabs[1] = third;
+                Assert.True(third.Top >= tools.Bottom);
+                Ui.Call(third, "OnMouseClick", Ui.Mouse(20, itemY));
+                Assert.Same(gamma, clicks.Last().Item);
             }
         }
 

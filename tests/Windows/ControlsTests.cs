@@ -169,6 +169,15 @@ namespace Tests.Windows
                 Assert.Equal(50, child.Width);
                 Ui.Call(child, "OnMouseUp", Ui.Mouse(0, 0));
 
+                // A maximum width alone leaves the height free: resize from the bottom edge.
+                child.MaximumSize = new Size(100, 0);
+                Ui.Call(child, "OnMouseMove", Ui.Mouse(20, 39, MouseButtons.None));
+                Ui.Call(child, "OnMouseDown", Ui.Mouse(20, 39));
+                Ui.Call(child, "OnMouseMove", Ui.Mouse(20, 49));
+                Ui.Call(child, "OnMouseMove", Ui.Mouse(20, 49));
+                Assert.Equal(50, child.Height);
+                Ui.Call(child, "OnMouseUp", Ui.Mouse(0, 0));
+
                 child.SetResizableDraggable(false, false);
                 Ui.Call(child, "OnMouseDown", Ui.Mouse(20, 20));
                 Ui.Call(child, "OnMouseMove", Ui.Mouse(40, 40));
@@ -234,7 +243,12 @@ namespace Tests.Windows
                 next.PerformClick();
                 Assert.Equal(1, wizard.SelectedIndex);
                 Assert.Null(Ui.Find<Button>(wizard.TabPages[1], b => b.Text == "Next"));
-                Ui.Find<Button>(wizard.TabPages[1], b => b.Text == "Previous").PerformClick();
+                // Previous stays at the bottom with Next when the form grows.
+                var previous = Ui.Find<Button>(wizard.TabPages[1], b => b.Text == "Previous");
+                var top = previous.Top;
+                form.Height += 40;
+                Assert.Equal(top + 40, previous.Top);
+                previous.PerformClick();
                 Assert.Equal(0, wizard.SelectedIndex);
                 Assert.False(wizard.CanChangePage);
             }

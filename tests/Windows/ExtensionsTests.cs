@@ -80,6 +80,8 @@ namespace Tests.Windows
         {
             var cell = new DataGridViewNumericTextBoxCell();
             Assert.True(cell.KeyEntersEditMode(new KeyEventArgs(Keys.NumPad5)));
+            Assert.True(cell.KeyEntersEditMode(new KeyEventArgs(Keys.Decimal)));
+            Assert.False(cell.KeyEntersEditMode(new KeyEventArgs(Keys.Multiply)));
             Assert.False(cell.KeyEntersEditMode(new KeyEventArgs(Keys.A)));
         }
 
@@ -276,6 +278,11 @@ namespace Tests.Windows
             service.OnShowDialog = dialog => DialogResult.Cancel;
             Assert.Equal("start", editor.EditValue(new Context(), service, "start"));
             Assert.Equal("v", editor.EditValue(null, service, "v"));
+
+            // Another property grid's edit goes through that grid's own service.
+            service.OnShowDialog = null;
+            var other = new EditorService { OnShowDialog = dialog => DialogResult.Cancel };
+            Assert.Equal("next", editor.EditValue(new Context(), other, "next"));
         }
 
         private class DaysEditor : FsMultipleSelectionEditor

@@ -122,7 +122,10 @@ namespace lanviTor.Infrastructure
             if (!controlData.Resizing && !controlData.Dragging)
             {
                 UpdateMouseEdgeProperties(control, e.Location);
-                control.Cursor = controlData.GetCursor();
+                // Without resizing neither the edge nor the default cursor is tracked, so the
+                // cursor is left as it is.
+                if (controlData.ResizingEnabled)
+                    control.Cursor = controlData.GetCursor();
                 return;
             }
 
