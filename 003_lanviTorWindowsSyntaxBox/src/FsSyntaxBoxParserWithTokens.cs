@@ -287,12 +287,10 @@ namespace lanviTor.Windows.SyntaxBox
 				// stays in range.
 				if (node.Parents.Count >= parts.Count - 1 && node.Item.UseInAutoList && node.Item.TextContains(tokenText) && ShouldParseTokenInSpan(currentSpan, node.Item) && node.Item.IsValidInPosition(this, currentPosition))
 				{
-					// This yield break ends the whole enumeration, not just this node.
-					if (parts.Count == 1 && !node.Item.CanExistAsFirstPart)
-						yield break;
-					
 					var currentNode = node;
-					var shouldYield = true;
+					// A token that cannot be a first part is left out when only one part is typed;
+					// its children and the nodes after it are still looked at.
+					var shouldYield = parts.Count > 1 || node.Item.CanExistAsFirstPart;
 					for (var i = 0; i < parts.Count - 1; i++)
 					{
 						// Compare against the nearest ancestors in order. For example, with 3
@@ -588,7 +586,8 @@ namespace lanviTor.Windows.SyntaxBox
 					if (!ShouldParseTokenInSpan(currentSpan, root.Item))
 						continue;
 					
-					if (!root.Item.IsValidInPosition(this, i, currentPosition.Y))
+					// text ends at currentPosition, so its index i lies at this column of the row.
+					if (!root.Item.IsValidInPosition(this, currentPosition.X - text.Length + i, currentPosition.Y))
 						continue;
 					
 					foundIndex = i;
@@ -629,7 +628,8 @@ namespace lanviTor.Windows.SyntaxBox
 			if (candidates.Count == 0 && lastPart.Length > 0)
 			{
 				int foundIndex;
-				var firstToken = GetFirstTokenInText(lastPart, caret.Position, span, true, out foundIndex);
+				// lastPart ends where the text left of the caret, with the typed character, ends.
+				var firstToken = GetFirstTokenInText(lastPart, new TextPoint(leftOfCaret.Length, caret.Position.Y), span, true, out foundIndex);
 				if (firstToken != null)
 					candidates.Add(firstToken);
 			}

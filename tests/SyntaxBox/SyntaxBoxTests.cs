@@ -198,6 +198,11 @@ namespace Tests.SyntaxBox
                 Assert.Equal("Motor", motor.Item.Text);
                 Assert.Empty(parser.FindTokens("Start"));
 
+                // A root found inside a longer word is checked at its column in the row.
+                parser.FindTokens("Mode").Single().Item.MinimumValidPosition = new TextPoint(2, 0);
+                editor.Text = "ab xMode";
+                Assert.Contains(editor.Document[0], word => word.Text == "Mode" && word.Style == TokenStyle);
+
                 parser.EnabledBlockNames = null;
                 editor.Text = "Motor Mode";
                 Assert.DoesNotContain(editor.Document[0], word => word.Style == TokenStyle);
@@ -241,6 +246,13 @@ namespace Tests.SyntaxBox
                 editor.InsertTextAtCaret(" Motor");
                 Type(editor, ".");
                 Assert.Equal("Stop", editor.AutoListSelectedText);
+
+                // A root that cannot start an expression is left out, and the roots after it stay.
+                ((FsSyntaxBoxParserWithTokens)editor.Parser).FindTokens("Motor").Single().Item.CanExistAsFirstPart = false;
+                editor.Text = "";
+                Key(editor, Keys.Control | Keys.Space);
+                Type(editor, "Mo");
+                Assert.Equal("Mode", editor.AutoListSelectedText);
             }
         }
 
