@@ -110,11 +110,13 @@ namespace Galrotor
                 else
                 {
                     double i;
-                    if (double.TryParse(DataSet.textBox.Text, out i))
+                    // Only entries within the unsigned range are taken; the rest take the error
+                    // branch, as in hex view.
+                    if (double.TryParse(DataSet.textBox.Text, out i) && i >= 0 && i <= uint.MaxValue)
                     {
-                        // Parsing uses the current culture. The cast to uint drops any fractional
-                        // part of the entry.
-                        DataSet.set_value = (uint)i;
+                        // Parsing uses the current culture. The entry is rounded as F0 shows it
+                        // below, so the box and the driver agree.
+                        DataSet.set_value = (uint)Math.Round(i, MidpointRounding.AwayFromZero);
 
                         // F0 shows the entry with no decimal places.
                         DataSet.textBox.Text = i.ToString("F0");

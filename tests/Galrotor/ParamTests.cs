@@ -73,6 +73,14 @@ namespace Tests.Galrotor
                 Assert.Equal(3u, DataSet.com_TxState);
                 Assert.Equal(0u, DataSet.com_RxState);
 
+                // A negative entry is refused like an invalid one.
+                DataSet.com_TxState = 1;
+                Ui.WhenDialogShown(dialog => dialog.Close());
+                Enter(box, "-5");
+                Ui.ThrowIfFailed();
+                Assert.Equal(1234u, DataSet.val9_20[3]);
+                Assert.Equal(1u, DataSet.com_TxState);
+
                 Ui.Call(param, "hexView_Click", null, EventArgs.Empty);
                 box = DataSet.tbox_prm101_145[2];
                 Enter(box, "00ff");
