@@ -71,6 +71,8 @@ namespace Tests.Windows
                 Assert.True(third.Top >= tools.Bottom);
                 Ui.Call(third, "OnMouseClick", Ui.Mouse(20, itemY));
                 Assert.Same(gamma, clicks.Last().Item);
+                accordion.Tabs.RemoveAt(0);
+                Assert.Equal(0, third.Top);
             }
         }
 
